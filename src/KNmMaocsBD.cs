@@ -575,6 +575,7 @@ namespace KNmMaocsBD
 
             var channelFactory = new ServiceWrapper<ServiceReference.IKNmMaocsWCF>(valueA, valueB);
             com = channelFactory.Channel;
+            ((IClientChannel)com).Faulted += OnChannelFaulted;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
