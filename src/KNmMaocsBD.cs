@@ -68,11 +68,10 @@ namespace KNmMaocsBD
                 var value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return value == null ? DBNull.Value : value;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                var value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return value == null ? DBNull.Value : value;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -531,15 +530,10 @@ namespace KNmMaocsBD
                 pDataOUT = output;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-
-                var data = (object[])pDataIN;
-                object[] output;
-                var result = com.EjecutarSQL(data, out output, out pStError);
-                pDataOUT = output;
-                return result;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -142,12 +142,16 @@ public class KNmMaocsTests : IDisposable
         object output;
         string error;
         Login("ana", out output, out error);
-        LoseConnection();
+        LoseConnection(); // Mono reports it as a timeout: the SQL and the delta are not sent again
+        Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => maocs.EjecutarSQL(new object[] { "select 1" }, out output, out error)).Message);
         Assert.Equal(0, maocs.EjecutarSQL(new object[] { "select 1" }, out output, out error));
         Assert.Equal(new object[] { "select 1" }, output);
         LoseConnection();
         object owner = "", parameters = DBNull.Value;
-        int records;
+        int records, errors;
+        Assert.Throws<COMException>(() => maocs.AS_ApplyUpdates("orders", "delta", -1, out errors, ref owner));
+        Assert.Equal(DBNull.Value, maocs.AS_ApplyUpdates("orders", "delta", -1, out errors, ref owner));
+        LoseConnection();
         Assert.Null(maocs.AS_GetRecords("orders", -1, out records, 0, "select", ref parameters, ref owner));
         LoseConnection();
         var lost = Assert.Throws<COMException>(() => maocs.Generic(new object[] { "a" }, out output));
