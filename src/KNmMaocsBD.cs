@@ -97,9 +97,7 @@ namespace KNmMaocsBD
             }
 
             object[] data;
-            // The DBNull test is redundant after the replacement above, but it keeps a DBNull from
-            // ever reaching the cast.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 data = (object[])Params;
             }
