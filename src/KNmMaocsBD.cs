@@ -406,7 +406,6 @@ namespace KNmMaocsBD
             try
             {
                 com.ActualizarSalidas(pStCodProg);
-                return;
             }
             catch (FaultException e)
             {
@@ -458,8 +457,7 @@ namespace KNmMaocsBD
             try
             {
                 var data = (object[])pDataIN;
-                var result = com.GenerarRMT(data);
-                return result;
+                return com.GenerarRMT(data);
             }
             catch (FaultException e)
             {
