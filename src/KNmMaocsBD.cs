@@ -13,7 +13,7 @@ namespace KNmMaocsBD
     [Guid("D2D5CA8E-C210-41D2-B520-C938BB16399F")]
     public interface IKNmMaocs
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStHost, string pStPort);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
@@ -39,8 +39,8 @@ namespace KNmMaocsBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// This text is shown to the user when a call cannot be retried after a timeout or
@@ -546,7 +546,7 @@ namespace KNmMaocsBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             var valorRetorno = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (valorRetorno == 1)
             {
@@ -558,12 +558,12 @@ namespace KNmMaocsBD
         /// The values are kept so that InicializaServer can build an equivalent channel after a
         /// connection loss. Every service call depends on com being set here first.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStHost, string pStPort)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = pStHost;
+            g_port = pStPort;
 
-            var channelFactory = new ServiceWrapper<ServiceReference.IKNmMaocsWCF>(valueA, valueB);
+            var channelFactory = new ServiceWrapper<ServiceReference.IKNmMaocsWCF>(pStHost, pStPort);
             com = channelFactory.Channel;
             ((IClientChannel)com).Faulted += OnChannelFaulted;
         }

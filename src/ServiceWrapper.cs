@@ -3,17 +3,16 @@ using System.ServiceModel;
 namespace ValreviaDiscovery
 {
     /// <summary>
-    /// Opens a session channel of contract T to the application server valueA (host name) on port
-    /// valueB, at net.tcp://valueA:valueB/T.
+    /// Opens a session channel of contract T to the application server at net.tcp://host:port/T.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             Channel = factory.CreateChannel();
         }
     }
