@@ -35,7 +35,7 @@ namespace KNmMaocsBD
     public class KNmMaocs : IKNmMaocs, Midas.IAppServer, IDisposable
     {
 
-        private ServiceReference.IKNmMaocsWCF com;
+        private ServiceReference.IKNmMaocsWCF service;
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
@@ -53,7 +53,7 @@ namespace KNmMaocsBD
         {
             try
             {
-                var value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                var value = service.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // COM callers expect a variant, so a null result is handed back as DBNull.Value
                 // rather than a null reference.
                 return value == null ? DBNull.Value : value;
@@ -65,7 +65,7 @@ namespace KNmMaocsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                var value = service.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return value == null ? DBNull.Value : value;
             }
             catch (TimeoutException e)
@@ -108,7 +108,7 @@ namespace KNmMaocsBD
             }
             try
             {
-                var value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref data, ref OwnerData);
+                var value = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref data, ref OwnerData);
                 // After the call, Params is reset to "" whether or not the service changed the
                 // array. Any values the service wrote into data are not copied back to the caller.
                 Params = "";
@@ -121,14 +121,14 @@ namespace KNmMaocsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref data, ref OwnerData);
+                var value = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref data, ref OwnerData);
                 Params = "";
                 return value;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                var value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref data, ref OwnerData);
+                var value = service.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref data, ref OwnerData);
                 Params = "";
                 return value;
             }
@@ -158,7 +158,7 @@ namespace KNmMaocsBD
 
             try
             {
-                return com.AS_DataRequest(ProviderName, data);
+                return service.AS_DataRequest(ProviderName, data);
             }
             catch (FaultException e)
             {
@@ -167,7 +167,7 @@ namespace KNmMaocsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, data);
+                return service.AS_DataRequest(ProviderName, data);
             }
             catch (TimeoutException e)
             {
@@ -184,7 +184,7 @@ namespace KNmMaocsBD
         {
             try
             {
-                return com.AS_GetProviderNames();
+                return service.AS_GetProviderNames();
             }
             catch (FaultException e)
             {
@@ -193,7 +193,7 @@ namespace KNmMaocsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames();
+                return service.AS_GetProviderNames();
             }
 
             catch (TimeoutException e)
@@ -211,7 +211,7 @@ namespace KNmMaocsBD
         {
             try
             {
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return service.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -220,7 +220,7 @@ namespace KNmMaocsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetParams(ProviderName, ref OwnerData);
+                return service.AS_GetParams(ProviderName, ref OwnerData);
             }
 
             catch (TimeoutException e)
@@ -238,7 +238,7 @@ namespace KNmMaocsBD
         {
             try
             {
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -247,7 +247,7 @@ namespace KNmMaocsBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return service.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
 
             catch (TimeoutException e)
@@ -269,7 +269,7 @@ namespace KNmMaocsBD
         {
             try
             {
-                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+                service.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
             catch (FaultException e)
             {
@@ -303,7 +303,7 @@ namespace KNmMaocsBD
                 var data = (object[])p_data_in;
                 object[] output;
 
-                var result = com.ProgramLogin(data, out output, out p_txtError);
+                var result = service.ProgramLogin(data, out output, out p_txtError);
                 p_data_out = output;
 
                 return result;
@@ -351,7 +351,7 @@ namespace KNmMaocsBD
             try
             {
                 object[] output;
-                var result = com.Generic(data, out output);
+                var result = service.Generic(data, out output);
                 pDataOUT = output;
                 return result;
             }
@@ -381,7 +381,7 @@ namespace KNmMaocsBD
         {
             try
             {
-                return com.BuscarFechaServidor();
+                return service.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -405,7 +405,7 @@ namespace KNmMaocsBD
         {
             try
             {
-                com.ActualizarSalidas(pStCodProg);
+                service.ActualizarSalidas(pStCodProg);
             }
             catch (FaultException e)
             {
@@ -431,7 +431,7 @@ namespace KNmMaocsBD
             {
                 var data = (object[])pArrPrograma;
                 object[] output;
-                com.BuscarPathProgramaArreglo(data, pStParams, pStTipUsua, pStCodUsua, out output);
+                service.BuscarPathProgramaArreglo(data, pStParams, pStTipUsua, pStCodUsua, out output);
                 pDataOUT = output;
             }
             catch (FaultException e)
@@ -457,7 +457,7 @@ namespace KNmMaocsBD
             try
             {
                 var data = (object[])pDataIN;
-                return com.GenerarRMT(data);
+                return service.GenerarRMT(data);
             }
             catch (FaultException e)
             {
@@ -482,7 +482,7 @@ namespace KNmMaocsBD
             try
             {
                 var data = (object[]) pDataIN;
-                com.AsignaEmpresa(data);
+                service.AsignaEmpresa(data);
             }
             catch (FaultException e)
             {
@@ -508,7 +508,7 @@ namespace KNmMaocsBD
             {
                 var data = (object[])pDataIN;
                 object[] output;
-                var result = com.EjecutarSQL(data, out output, out pStError);
+                var result = service.EjecutarSQL(data, out output, out pStError);
                 pDataOUT = output;
                 return result;
             }
@@ -522,7 +522,7 @@ namespace KNmMaocsBD
 
                 var data = (object[])pDataIN;
                 object[] output;
-                var result = com.EjecutarSQL(data, out output, out pStError);
+                var result = service.EjecutarSQL(data, out output, out pStError);
                 pDataOUT = output;
                 return result;
             }
@@ -556,7 +556,7 @@ namespace KNmMaocsBD
 
         /// <summary>
         /// The values are kept so that InicializaServer can build an equivalent channel after a
-        /// connection loss. Every service call depends on com being set here first.
+        /// connection loss. Every call depends on service being set here first.
         /// </summary>
         public void Set_Appserver(string pStHost, string pStPort)
         {
@@ -564,8 +564,8 @@ namespace KNmMaocsBD
             g_port = pStPort;
 
             var channelFactory = new ServiceWrapper<ServiceReference.IKNmMaocsWCF>(pStHost, pStPort);
-            com = channelFactory.Channel;
-            ((IClientChannel)com).Faulted += OnChannelFaulted;
+            service = channelFactory.Channel;
+            ((IClientChannel)service).Faulted += OnChannelFaulted;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -575,17 +575,17 @@ namespace KNmMaocsBD
           
         public void Dispose()
         {
-            if (com != null)
+            if (service != null)
             {
                 // A faulted channel throws if closed, so it is aborted instead. Any other state is
                 // closed normally.
-                if (((IClientChannel)com).State == CommunicationState.Faulted)
+                if (((IClientChannel)service).State == CommunicationState.Faulted)
                 {
-                    ((IClientChannel)com).Abort();
+                    ((IClientChannel)service).Abort();
                 }
                 else
                 {
-                    ((IClientChannel)com).Close();
+                    ((IClientChannel)service).Close();
                 }
             }
         }
