@@ -1,5 +1,6 @@
 // The desktop application's part, which it does through COM by the ProgId KNmMaocsBD.KNmMaocs:
-// `Example.exe HOST PORT USER PASSWORD` logs in to the application server and makes two calls.
+// `Example.exe HOST PORT USER PASSWORD` logs in to the application server and, once the login is
+// accepted, makes two calls.
 using System;
 using KNmMaocsBD;
 
@@ -13,6 +14,11 @@ public static class Example
         string error;
         var result = maocs.ProgramLogin(new object[] { args[2], args[3] }, out output, out error);
         Console.WriteLine("ProgramLogin: " + result + " " + Show(output) + " " + error);
+        if (result == 1)
+        {
+            maocs.Dispose();
+            return;
+        }
         Console.WriteLine("BuscarFechaServidor: " + maocs.BuscarFechaServidor());
         result = maocs.EjecutarSQL(new object[] { "select 1" }, out output, out error);
         Console.WriteLine("EjecutarSQL: " + result + " " + Show(output) + " " + error);
